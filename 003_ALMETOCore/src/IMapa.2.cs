@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace ALMETO.Core
+{
+    public interface IMapa<TData, TCarga, TLinha> : IMapa, IEnumerable<IMapaLinhaItem>, IEnumerable<IMapaLinhaItem<TData, TCarga, TLinha>>
+    {
+        TData this[TLinha linha, TCarga carga]
+        {
+            get;
+            set;
+        }
+
+        new IMapaLinhaItem<TData, TCarga, TLinha> this[TLinha linha]
+        {
+            get;
+        }
+    }
+}

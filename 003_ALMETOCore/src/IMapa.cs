@@ -1,0 +1,19 @@
+using System.Collections;
+using System.Collections.Generic;
+
+namespace ALMETO.Core
+{
+    public interface IMapa : IEnumerable<IMapaLinhaItem>
+    {
+        object this[object linha, object carga]
+        {
+            get;
+            set;
+        }
+
+        IMapaLinhaItem this[object linha]
+        {
+            get;
+        }
+    }
+}
