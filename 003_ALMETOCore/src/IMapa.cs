@@ -16,4 +16,18 @@ namespace ALMETO.Core
             get;
         }
     }
+
+    public interface IMapa<TData, TCarga, TLinha> : IMapa, IEnumerable<IMapaLinhaItem>, IEnumerable<IMapaLinhaItem<TData, TCarga, TLinha>>
+    {
+        TData this[TLinha linha, TCarga carga]
+        {
+            get;
+            set;
+        }
+
+        new IMapaLinhaItem<TData, TCarga, TLinha> this[TLinha linha]
+        {
+            get;
+        }
+    }
 }

@@ -1,0 +1,9 @@
+namespace ALMETO.Core
+{
+    public enum ErrorLevel
+    {
+        Failure,
+        Warning,
+        Unknown
+    }
+}

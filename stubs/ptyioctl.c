@@ -1,0 +1,30 @@
+/* Stand-in for a serial port's modem lines, preloaded by stubs/egs-device.sh: Mono opens a serial port by
+ * setting DTR and RTS through TIOCMGET and TIOCMSET, which a pseudo-terminal answers with ENOTTY. Where the
+ * device says ENOTTY to those two, this answers success (no modem lines); everything else is passed on. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <stdarg.h>
+#include <sys/ioctl.h>
+
+int ioctl(int fd, unsigned long request, ...)
+{
+    static int (*real_ioctl)(int, unsigned long, ...);
+    va_list args;
+    void *arg;
+    int result;
+
+    va_start(args, request);
+    arg = va_arg(args, void *);
+    va_end(args);
+    if (!real_ioctl)
+        real_ioctl = (int (*)(int, unsigned long, ...))dlsym(RTLD_NEXT, "ioctl");
+    result = real_ioctl(fd, request, arg);
+    if (result == -1 && errno == ENOTTY && (request == TIOCMGET || request == TIOCMSET))
+    {
+        if (request == TIOCMGET)
+            *(int *)arg = 0;
+        return 0;
+    }
+    return result;
+}
