@@ -16,11 +16,6 @@ namespace ValidationHelpers
         public ErrorLevel Level { get; private set; }
 
         public string Description { get; private set; }
-
-        public override string ToString()
-        {
-            return Description;
-        }
     }
 
     public class RangeValidationError : ValidationError
