@@ -82,6 +82,7 @@ namespace Tests
             Assert.Equal(4000, RPM.FromPeriodo(rpm.GetPeriodo()).Rotacoes);
             Assert.Equal(2000, RPM.GetRotacoes(1000, 0.5m));
             Assert.Equal(8000m, rpm.GetRotacoesIn(2));
+            Assert.Equal(0, RPM.FromPeriodo(new RPM(0).GetPeriodo()).Rotacoes);
 
             Assert.Equal(12m, TempoInjecao.CalcularTempo(50, 5000, 1));
             Assert.Equal(6m, TempoInjecao.CalcularTempo(50, 5000, 2));
@@ -91,6 +92,7 @@ namespace Tests
             tempo.SetTempoFromPorcentageRelativeTo(50, 5000);
             Assert.Equal(11m, tempo.Tempo);
             Assert.Equal(50m, tempo.GetPercentageRelativeTo(5000));
+            Assert.Equal(40m, tempo.FromPorcentagem(40, 5000, 2).GetPercentageRelativeTo(5000));
         }
 
         [Fact]

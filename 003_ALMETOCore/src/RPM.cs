@@ -68,6 +68,7 @@ namespace ALMETO.Core
 
         public static decimal GetPeriodo(ushort rpm)
         {
+            if (rpm == 0) return decimal.MaxValue;
             var result = 1 / (decimal)(rpm);
             return result;
         }

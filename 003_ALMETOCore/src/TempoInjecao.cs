@@ -113,7 +113,7 @@ namespace ALMETO.Core
 
         public TempoInjecao FromPorcentagem(byte porcentagemBicoAberto, ushort rpm, int pulsos)
         {
-            return new TempoInjecao(CalcularTempo(porcentagemBicoAberto, rpm, pulsos));
+            return new TempoInjecao(CalcularTempo(porcentagemBicoAberto, rpm, pulsos)) { Pulsos = pulsos };
         }
     }
 }
