@@ -26,7 +26,7 @@ namespace EGS_PRO.Services.Implementation
 
                 this.ReadBloco(0, 0, null);
 
-                var read = Reader.ReadBytes(43);
+                Reader.SkipBytes(43);
                 byte brilhoLCD = Reader.ReadByte();
                 var strainGageCalibrado = Reader.ReadUInt16();
                 var valorDac = Reader.ReadUInt16(); var forcaAtuacao = Reader.ReadUInt16();
@@ -82,7 +82,7 @@ namespace EGS_PRO.Services.Implementation
                 this.ReadBloco(0, 0, null);
 
 
-                var read = Reader.ReadBytes(43);
+                Reader.SkipBytes(43);
                 byte brilhoLCD = Reader.ReadByte();
                 var strainGageCalibrado = Reader.ReadUInt16();
                 var valorDac = Reader.ReadUInt16(); var forcaAtuacao = Reader.ReadUInt16();
@@ -220,7 +220,7 @@ namespace EGS_PRO.Services.Implementation
             var ms = new MemoryStream();
             var writer = new ExtendedBinaryWriter(ms);
 
-            var brilholcd = (byte)ajuste.Geral.BrilhoLCD;
+            var brilholcd = ajuste.Geral.BrilhoLCD;
             var config = ConfiguracaoEGS1(ajuste.Geral.StrainGageCalibrado, ajuste.Geral.TipoExibicao, ajuste.Geral.TipoAtuacao);
             var valordca = ajuste.Geral.ValorDca;
             var sensibilidade = (UInt16)(ajuste.Geral.SensibilidadeStrainGage - 1);
@@ -242,7 +242,7 @@ namespace EGS_PRO.Services.Implementation
             var m4_rotacao = ajuste.Geral.ConfiguracoesMarchas[3].RotacaoMinima;
             var m5_rotacao = ajuste.Geral.ConfiguracoesMarchas[4].RotacaoMinima;
             var ForcaCalibragem = (UInt16)(ajuste.Geral.ForcaAtuacao * 10m);
-            var numeroCilindros = (byte)ajuste.Geral.NumCilindros;
+            var numeroCilindros = ajuste.Geral.NumCilindros;
 
             writer.WriteString("WRSG");
             writer.Write(brilholcd);
@@ -278,7 +278,7 @@ namespace EGS_PRO.Services.Implementation
             var ms = new MemoryStream();
             var writer = new ExtendedBinaryWriter(ms);
 
-            var brilholcd = (byte)ajuste.Geral.BrilhoLCD;
+            var brilholcd = ajuste.Geral.BrilhoLCD;
             var config = ConfiguracaoEGS2(ajuste.Geral.StrainGageCalibrado, ajuste.Geral.TipoExibicao, ajuste.Geral.ConfiguracaoSensorVelocidade.SensorVelocidadeAtivo, ajuste.Geral.ConfiguracaoSensorVelocidade.TipoCambio, ajuste.Geral.ConfiguracaoSensorVelocidade.TipoSensor);
             var valordca = ajuste.Geral.ValorDca;
             var sensibilidade = (UInt16)(ajuste.Geral.SensibilidadeStrainGage - 1);
@@ -300,7 +300,7 @@ namespace EGS_PRO.Services.Implementation
             var m4_rotacao = ajuste.Geral.ConfiguracoesMarchas[3].RotacaoMinima;
             var m5_rotacao = ajuste.Geral.ConfiguracoesMarchas[4].RotacaoMinima;
             var ForcaCalibragem = (UInt16)(ajuste.Geral.ForcaAtuacao * 10m);
-            var numeroCilindros = (byte)ajuste.Geral.NumCilindros;
+            var numeroCilindros = ajuste.Geral.NumCilindros;
             var pulsosRodaTracao = ajuste.Geral.ConfiguracaoSensorVelocidade.PulsosRodaTracao;
             var pulsosRodaLivre = ajuste.Geral.ConfiguracaoSensorVelocidade.PulsosRodaLivre;
             var diametroRodaTracao = ConvertDecimalToUShort(VerefyUnitWriter(ajuste.Geral.ConfiguracaoSensorVelocidade.DiametroRodaTracao));

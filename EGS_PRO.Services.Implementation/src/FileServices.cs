@@ -231,7 +231,7 @@ namespace EGS_PRO.Services.Implementation
             var file = File.Create(caminho);
             var writer = new ExtendedBinaryWriter(file);
 
-            var brilhoLcd = (byte)ajuste.Geral.BrilhoLCD;
+            var brilhoLcd = ajuste.Geral.BrilhoLCD;
             var strainGageCalibrado = ConfiguracaoEGS2(ajuste.Geral.StrainGageCalibrado, ajuste.Geral.TipoExibicao,
                 ajuste.Geral.ConfiguracaoSensorVelocidade.SensorVelocidadeAtivo,
                 ajuste.Geral.ConfiguracaoSensorVelocidade.TipoCambio,
@@ -259,7 +259,7 @@ namespace EGS_PRO.Services.Implementation
             var corteRpm5 = ajuste.Geral.ConfiguracoesMarchas[4].RotacaoMinima;
 
             var forcaAtuacao = (ushort)(ajuste.Geral.ForcaAtuacao * 10);
-            var numCilindros = (byte)ajuste.Geral.NumCilindros;
+            var numCilindros = ajuste.Geral.NumCilindros;
 
             var pulsosRodaTracao = ajuste.Geral.ConfiguracaoSensorVelocidade.PulsosRodaTracao;
             var pulsosRodaLivre = ajuste.Geral.ConfiguracaoSensorVelocidade.PulsosRodaLivre;
@@ -288,7 +288,7 @@ namespace EGS_PRO.Services.Implementation
             writer.Write(corteRpm4);
             writer.Write(corteRpm5);
             writer.Write(forcaAtuacao);
-            writer.Write((byte)numCilindros);
+            writer.Write(numCilindros);
             writer.Write(pulsosRodaTracao);
             writer.Write(pulsosRodaLivre);
             writer.Write((byte)0);
@@ -306,11 +306,11 @@ namespace EGS_PRO.Services.Implementation
         private ushort ConfiguracaoEGS2(bool calibrado, TipoExibicao tipoExibicao, bool sensorVelocidadeAtivo, TipoCambio tipoCambio, TipoSensor tipoSensor)
         {
             ushort ret = 0;
-            if (calibrado) ret = ret |= 0x0001;
-            if (tipoExibicao == TipoExibicao.Digital) ret = ret |= 0x0002;
-            if (sensorVelocidadeAtivo) ret = ret |= 0x0004;
-            if (tipoCambio == TipoCambio.RodaSuperior) ret = ret |= 0x0008;
-            if (tipoSensor == TipoSensor.Potencia) ret = ret |= 0x0040;
+            if (calibrado) ret |= 0x0001;
+            if (tipoExibicao == TipoExibicao.Digital) ret |= 0x0002;
+            if (sensorVelocidadeAtivo) ret |= 0x0004;
+            if (tipoCambio == TipoCambio.RodaSuperior) ret |= 0x0008;
+            if (tipoSensor == TipoSensor.Potencia) ret |= 0x0040;
             return ret;
         }
 
