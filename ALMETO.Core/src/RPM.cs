@@ -69,8 +69,7 @@ namespace ALMETO.Core
         public static decimal GetPeriodo(ushort rpm)
         {
             if (rpm == 0) return decimal.MaxValue;
-            var result = 1 / (decimal)(rpm);
-            return result;
+            return 1 / (decimal)rpm;
         }
 
         public static ushort GetRotacoes(ushort rpm, decimal minutos)
@@ -91,8 +90,8 @@ namespace ALMETO.Core
             set
             {
                 var actual = value;
-                if (actual > 65535)
-                    actual = 65535;
+                if (actual > ushort.MaxValue)
+                    actual = ushort.MaxValue;
                 else if (actual < 0)
                     actual = 0;
                 Rotacoes = (ushort)Math.Round(actual);

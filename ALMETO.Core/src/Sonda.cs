@@ -26,7 +26,7 @@ namespace ALMETO.Core
         public Sonda(Unit unit)
         {
             ValueUnit = unit;
-            Valor = (ValueUnit == Unit.Lambda) ? 0.54M : 7.8M;
+            Valor = (ValueUnit == Unit.Lambda) ? MinimoValorLambda : MinimoValorAfr;
         }
 
         public Sonda(decimal valor)
