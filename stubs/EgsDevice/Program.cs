@@ -32,7 +32,7 @@ namespace EgsDevice
             int lido;
             while ((lido = entrada.ReadByte()) >= 0)
             {
-                comando = (comando + (char)lido);
+                comando += (char)lido;
                 if (comando.EndsWith("RD"))
                 {
                     // A leitura tem a força logo depois do valor do DAC, que a escrita não tem: responde a última escrita.
